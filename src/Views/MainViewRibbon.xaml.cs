@@ -2,7 +2,7 @@
  * Code-behind for the main ribbon window; after loading it lines up the preferences help panel
  * with the preferences button.
  */
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 using System.Windows;
 using System.Windows.Controls;
 

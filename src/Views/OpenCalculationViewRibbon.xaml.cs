@@ -6,7 +6,7 @@
 
 using System.Windows;
 using Xceed.Wpf.Toolkit;
-using Microsoft.Windows.Controls.Ribbon;
+using System.Windows.Controls.Ribbon;
 
 #endregion
 
