@@ -5,6 +5,7 @@
  * login or password and an unknown task id get a SOAP fault.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -154,7 +155,7 @@ namespace AudanetServer
             return (string)element.Elements().FirstOrDefault(e => e.Name.LocalName == localName);
         }
 
-        private static string ParameterValue(System.Collections.Generic.Dictionary<string, string> parameters, string name)
+        private static string ParameterValue(Dictionary<string, string> parameters, string name)
         {
             string value;
             return parameters.TryGetValue(name, out value) ? value : null;
