@@ -506,22 +506,22 @@ namespace SelviRex.ViewModels
 
                                             case "Rate1":
                                                 var rate1Str = (xCLASSNode as XElement).Value;
-                                                calculation.Rate1 = Convert.ToDouble(rate1Str);
+                                                calculation.Rate1 = this._convertToDouble(rate1Str);
                                                 break;
 
                                             case "Rate2":
                                                 var rate2Str= (xCLASSNode as XElement).Value;
-                                                calculation.Rate2 = Convert.ToDouble(rate2Str);
+                                                calculation.Rate2 = this._convertToDouble(rate2Str);
                                                 break;
 
                                             case "Rate3":
                                                 var rate3Str = (xCLASSNode as XElement).Value;
-                                                calculation.Rate3 = Convert.ToDouble(rate3Str);
+                                                calculation.Rate3 = this._convertToDouble(rate3Str);
                                                 break;
 
                                             case "RatePaint1":
                                                 var ratePaint = (xCLASSNode as XElement).Value;
-                                                calculation.RatePaint = Convert.ToDouble(ratePaint);
+                                                calculation.RatePaint = this._convertToDouble(ratePaint);
                                                 break;
 
                                         }
@@ -1068,8 +1068,8 @@ namespace SelviRex.ViewModels
 
         private double _convertToDouble(string value)
         {
-            var valueStr = value.Replace("+", "").Trim().Replace(".", ",");
-            return Convert.ToDouble(valueStr);
+            var valueStr = value.Replace("+", "").Trim().Replace(",", ".");
+            return Convert.ToDouble(valueStr, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private string _getAutoTaxTechnicalGroup(string sgnNumber)

@@ -34,7 +34,7 @@ namespace AutoTaxImport.Tests
                 "Príprava lakovania|31,5|L|0,7|7|True|False",
                 "Vedľajšie náklady|15||0|0|False|True"
             }, output.Labours.Select(l => string.Join("|", l.Name, l.TotalPrice, l.Rate, l.NumberOfHours, l.NumberOfUnits, l.IsPaint, l.IsPriceEnteredDirectly)));
-            Assert.Equal("10|38|42|48|45", string.Join("|", output.RateNumberOfWuForHour, output.Rate1, output.Rate2, output.Rate3, output.RatePaint));
+            Assert.Equal("10|38,5|42|48|45", string.Join("|", output.RateNumberOfWuForHour, output.Rate1, output.Rate2, output.Rate3, output.RatePaint));
             Assert.Same(viewModel.CalculationModel.VehicleInfo, output.VehicleInfo);
 
             var serializer = new XmlSerializer(typeof(AutoTaxModel));

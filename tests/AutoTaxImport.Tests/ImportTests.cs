@@ -1,5 +1,7 @@
+using System.Globalization;
 using System.Linq;
 using System.ServiceModel;
+using System.Threading;
 using SelviRex.Models;
 using SelviRex.ViewModels;
 using Xunit;
@@ -40,7 +42,7 @@ namespace AutoTaxImport.Tests
             Assert.Same(c, viewModel.CalculationModel.Current);
             Assert.True(viewModel.CalculationLoaded);
             Assert.False(viewModel.ShowDesktopHelp);
-            Assert.Equal(Row("1", "C-1001-1", "2026-11-20T09:15:00", 38, 42, 48, 45), Row(c.ItemId, c.CalculationId, c.CaptureDate, c.Rate1, c.Rate2, c.Rate3, c.RatePaint));
+            Assert.Equal(Row("1", "C-1001-1", "2026-11-20T09:15:00", 38.5, 42, 48, 45), Row(c.ItemId, c.CalculationId, c.CaptureDate, c.Rate1, c.Rate2, c.Rate3, c.RatePaint));
             Assert.StartsWith("Kalkulácia C-1001-1", c.EditedOutput);
 
             Assert.Equal(new[]
@@ -63,6 +65,18 @@ namespace AutoTaxImport.Tests
             Assert.Equal(new[] { Row("X", "401", 15, "EUR", "Ekologická likvidácia") },
                 c.ExtraItems.Select(e => Row(e.RepTyp, e.GId, e.Price, e.Currency, e.Desc)));
             Assert.Equal(Row(12.3, 15, 86.4), Row(c.ExpendableMaterial, c.AdditionalCosts, c.PaintMaterial));
+        }
+
+        [Fact]
+        public void ImportReadsTheSameNumbersOnAMachineWhoseCultureUsesADecimalPoint()
+        {
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+
+            Calculation c = Import("T1001").CalculationModel.Current;
+
+            Assert.Equal(new[] { 245.6, 389.9, 2.4 }, c.SpareParts.Select(p => p.Price));
+            Assert.Equal(new[] { 1.5, 1 }, c.Labours.Select(l => l.HrNoVal));
+            Assert.Equal(38.5, c.Rate1);
         }
 
         [Fact]
