@@ -218,6 +218,10 @@ namespace SelviRex.ViewModels
                 {
                     this._importAudanetCalculationFromServer(this.CurrentAudanetTaskHeader.TaskId, loginId, password);
                 }
+                else
+                {
+                    this.CalculationImporting = false;
+                }
 
             }
             else
@@ -255,6 +259,7 @@ namespace SelviRex.ViewModels
                 request.parameter = parameters;
 
                 B2BResponse response = client.getTask(request);
+                client.Close();
                 XmlNode[] xmlNodes = (XmlNode[])response.payload;
 
                 this.ActualTask = xmlNodes[0].InnerXml;
@@ -1008,8 +1013,8 @@ namespace SelviRex.ViewModels
                 this.CalculationModel.Items.Add(calculation);
                 this.ShowDesktopHelp = false;
                 this.CalculationLoaded = true;
-                this.CalculationImporting = false;
             }
+            this.CalculationImporting = false;
 
         } 
 
@@ -1085,6 +1090,8 @@ namespace SelviRex.ViewModels
 
         private void _prepareAutoTaxModel()
         {
+            this.AutoTaxOutput = new AutoTaxModel();
+
             // spare parts
             foreach(SparePart sparePart in this.CalculationModel.Current.SpareParts)
             {
@@ -1225,7 +1232,7 @@ namespace SelviRex.ViewModels
 
         private void _fillSGNList()
         {
-            string basePath = @"Data\SGNList.xml";
+            string basePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Data\SGNList.xml");
 
             AudanetSGNList audanetSGNList = new AudanetSGNList();
 
@@ -1261,7 +1268,7 @@ namespace SelviRex.ViewModels
                     xs.Serialize(writer, obj);
                 }
 
-                return System.Text.Encoding.UTF8.GetString(stream.ToArray());
+                return XmlSettings.Encoding.GetString(stream.ToArray());
             }
         }
         #endregion

@@ -133,6 +133,7 @@ namespace SelviRex.ViewModels
             };
 
             XmlNode[] xmlNodes = (XmlNode[])client.findTasks(request).payload;
+            client.Close();
 
             XNamespace xNs = @"http://www.garvidor.com/SAXIF";
             return XElement.Parse(xmlNodes[0].OuterXml).Elements(xNs + "TaskHeader")
