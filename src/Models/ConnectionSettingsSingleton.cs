@@ -28,6 +28,6 @@ namespace SelviRex.Models
     /// <summary>
     /// Stays null until some caller assigns a list.
     /// </summary>
-    public List<ConnectionSettingsData> ConnnectionSetings { get; set; }
+    public List<ConnectionSettingsData> ConnectionSettings { get; set; }
   }
 }

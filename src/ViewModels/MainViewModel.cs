@@ -111,9 +111,9 @@ namespace SelviRex.ViewModels
 
             // nacitanie a pripradne zobrazenie pomocneho okna
             ConnectionSettings connSettings = new ConnectionSettings();
-            ConnectionSettingsSingleton.Instance.ConnnectionSetings = connSettings.GetRows();
+            ConnectionSettingsSingleton.Instance.ConnectionSettings = connSettings.GetRows();
 
-            if (ConnectionSettingsSingleton.Instance.ConnnectionSetings.Count == 0)
+            if (ConnectionSettingsSingleton.Instance.ConnectionSettings.Count == 0)
             {
                 this.ShowDesktopHelp = true;
             }
@@ -1046,10 +1046,10 @@ namespace SelviRex.ViewModels
             {
                 // obnovim zoznam connection settings
                 ConnectionSettings connSettings = new ConnectionSettings();
-                ConnectionSettingsSingleton.Instance.ConnnectionSetings = connSettings.GetRows();
+                ConnectionSettingsSingleton.Instance.ConnectionSettings = connSettings.GetRows();
 
                 // nacitanie a pripradne zobrazenie pomocneho okna
-                if (ConnectionSettingsSingleton.Instance.ConnnectionSetings.Count == 0)
+                if (ConnectionSettingsSingleton.Instance.ConnectionSettings.Count == 0)
                 {
                     this.ShowDesktopHelp = true;
                 }

@@ -26,7 +26,7 @@ namespace SelviRex.ViewModels
 
         public List<ConnectionSettingsData> ConnectionSettings
         {
-            get { return ConnectionSettingsSingleton.Instance.ConnnectionSetings; }
+            get { return ConnectionSettingsSingleton.Instance.ConnectionSettings; }
         }
 
         public AudanetTaskHeaderModel AudanetTaskHeaders { get; private set; }
