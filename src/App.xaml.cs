@@ -15,11 +15,11 @@ namespace SelviRex
 
         private void OnStartup(object sender, StartupEventArgs e)
         {
-            if (e.Args.Length == 1 && e.Args.Length != 0)
+            if (e.Args.Length == 1)
             {
                 AutotaxOutputDirectory = e.Args[0];
             }
-            // Initial Setumpi
+            // Initial setup
             var mainView = new MainViewRibbon { DataContext = new MainViewModel() };
             mainView.Show();
         }
