@@ -283,7 +283,7 @@ namespace SelviRex.ViewModels
 
             // nacitat Vehicle info
             Vehicle vehicleInfo = new Vehicle();
-            var xVehicleIdentification = calculationDoc.Descendants(xNs+"Vehicle").Descendants(xNs+"VehicleIdentification").Select(xml2 => xml2).FirstOrDefault();
+            var xVehicleIdentification = calculationDoc.Descendants(xNs+"Vehicle").Descendants(xNs+"VehicleIdentification").FirstOrDefault();
             if (xVehicleIdentification != null)
             {
                 var xElements = xVehicleIdentification.Nodes();
@@ -315,7 +315,7 @@ namespace SelviRex.ViewModels
                     }
                 }
             }
-            var xVehicleAdmin = calculationDoc.Descendants(xNs + "Vehicle").Descendants(xNs + "VehicleAdmin").Select(xml2 => xml2).FirstOrDefault();
+            var xVehicleAdmin = calculationDoc.Descendants(xNs + "Vehicle").Descendants(xNs + "VehicleAdmin").FirstOrDefault();
             if (xVehicleAdmin != null)
             {
                 var xElements = xVehicleAdmin.Nodes();
@@ -386,7 +386,7 @@ namespace SelviRex.ViewModels
                     }
                 }
             }
-            var xModelOptionVins = calculationDoc.Descendants(xNs + "Vehicle").Descendants(xNs + "VehicleModelOptions").Descendants(xNs + "VIN").Select(xml2 => xml2).ToList();
+            var xModelOptionVins = calculationDoc.Descendants(xNs + "Vehicle").Descendants(xNs + "VehicleModelOptions").Descendants(xNs + "VIN").ToList();
             string text = "";
             foreach (var item in xModelOptionVins)
             {
@@ -410,7 +410,7 @@ namespace SelviRex.ViewModels
                                         switch (modelOptionElement.Name.LocalName)
                                         {
                                             case "MODesc":
-                                                text += ", " + (subItem as XElement).Value;
+                                                text += ", " + modelOptionElement.Value;
                                                 break;
                                         }
                                     }
@@ -420,7 +420,7 @@ namespace SelviRex.ViewModels
                     }
                 }
             }
-            var xVehicleEngineering = calculationDoc.Descendants(xNs + "Vehicle").Descendants(xNs + "VehicleEngineering").Select(xml2 => xml2).FirstOrDefault();
+            var xVehicleEngineering = calculationDoc.Descendants(xNs + "Vehicle").Descendants(xNs + "VehicleEngineering").FirstOrDefault();
             if (xVehicleEngineering != null)
             {
                 var xElements = xVehicleEngineering.Nodes();
@@ -472,7 +472,7 @@ namespace SelviRex.ViewModels
                     }
                 }
             }
-            var xCalculations = calculationDoc.Descendants(xNs + "CalculationList").Descendants(xNs + "CLASSCalculation").Select(xml2 => xml2).ToList();
+            var xCalculations = calculationDoc.Descendants(xNs + "CalculationList").Descendants(xNs + "CLASSCalculation").ToList();
             // klasicka kalkulacia, nie odporucana existencia
 
             foreach (var item in xCalculations)
@@ -506,27 +506,23 @@ namespace SelviRex.ViewModels
                                         {
 
                                             case "CaptureDateTime":
-                                                calculation.CaptureDate = (xCLASSNode as XElement).Value;
+                                                calculation.CaptureDate = xCLASSElement.Value;
                                                 break;
 
                                             case "Rate1":
-                                                var rate1Str = (xCLASSNode as XElement).Value;
-                                                calculation.Rate1 = this._convertToDouble(rate1Str);
+                                                calculation.Rate1 = this._convertToDouble(xCLASSElement.Value);
                                                 break;
 
                                             case "Rate2":
-                                                var rate2Str= (xCLASSNode as XElement).Value;
-                                                calculation.Rate2 = this._convertToDouble(rate2Str);
+                                                calculation.Rate2 = this._convertToDouble(xCLASSElement.Value);
                                                 break;
 
                                             case "Rate3":
-                                                var rate3Str = (xCLASSNode as XElement).Value;
-                                                calculation.Rate3 = this._convertToDouble(rate3Str);
+                                                calculation.Rate3 = this._convertToDouble(xCLASSElement.Value);
                                                 break;
 
                                             case "RatePaint1":
-                                                var ratePaint = (xCLASSNode as XElement).Value;
-                                                calculation.RatePaint = this._convertToDouble(ratePaint);
+                                                calculation.RatePaint = this._convertToDouble(xCLASSElement.Value);
                                                 break;
 
                                         }
@@ -537,9 +533,7 @@ namespace SelviRex.ViewModels
                             case "CLASSResult":
                                 
 
-                                var ee = element.Descendants(xNs + "EditedOutput");
-                                var eestr = ee.First().Value;
-                                calculation.EditedOutput = eestr;
+                                calculation.EditedOutput = element.Descendants(xNs + "EditedOutput").First().Value;
 
 
                                 var xSpareParts =
@@ -548,7 +542,7 @@ namespace SelviRex.ViewModels
                                         .Descendants(xNs + "SpareParts")
                                         .Descendants(xNs + "PartDtls")
                                         .Descendants(xNs + "PartDtl")
-                                        .Select(xml2 => xml2).ToList();
+                                        .ToList();
 
                                 foreach (var xSparePart in xSpareParts)
                                 {
@@ -614,7 +608,7 @@ namespace SelviRex.ViewModels
                                         .Descendants(xNs + "Labor")
                                         .Descendants(xNs + "PartComposits")
                                         .Descendants(xNs + "PartComposit")
-                                        .Select(xml2 => xml2).ToList();
+                                        .ToList();
 
                                 foreach (var xLabour in xLabours)
                                 {
@@ -677,7 +671,7 @@ namespace SelviRex.ViewModels
                                         .Descendants(xNs + "Labor")
                                         .Descendants(xNs + "IDtls")
                                         .Descendants(xNs + "IDtl")
-                                        .Select(xml2 => xml2).ToList();
+                                        .ToList();
 
                                 foreach (var xLabourIdtl in xLabourIdtls)
                                 {
@@ -737,7 +731,7 @@ namespace SelviRex.ViewModels
                                         .Descendants(xNs + "Paint")
                                         .Descendants(xNs + "PaintPreparations")
                                         .Descendants(xNs + "PntPrep")
-                                        .Select(xml2 => xml2).ToList();
+                                        .ToList();
 
                                 foreach (var xPaintPreparation in xPaintPreparations)
                                 {
@@ -793,7 +787,7 @@ namespace SelviRex.ViewModels
                                         .Descendants(xNs + "Paint")
                                         .Descendants(xNs + "PaintPositions")
                                         .Descendants(xNs + "PaintDtl")
-                                        .Select(xml2 => xml2).ToList();
+                                        .ToList();
 
                                 foreach (var xPaint in xPaints)
                                 {
@@ -860,7 +854,7 @@ namespace SelviRex.ViewModels
                                        .Descendants(xNs + "CalcData")
                                        .Descendants(xNs + "ExtraItems")
                                        .Descendants(xNs + "ExtraItem")
-                                       .Select(xml2 => xml2).ToList();
+                                       .ToList();
 
                                 foreach (var xExtraItem in xExtraItems)
                                 {
@@ -906,7 +900,7 @@ namespace SelviRex.ViewModels
                                         .Descendants(xNs + "FCPart")
                                         .Descendants(xNs + "FCSundry")
                                         .Descendants(xNs + "PCofParts")
-                                        .Select(xml2 => xml2).ToList();
+                                        .ToList();
 
                                 double expendableMaterial =0;
                                 foreach (var xPcOfPart in xPcOfParts)
@@ -940,7 +934,7 @@ namespace SelviRex.ViewModels
                                         .Descendants(xNs + "CalcData")
                                         .Descendants(xNs + "FinalCalc")
                                         .Descendants(xNs + "GrandTotal")
-                                        .Select(xml2 => xml2).ToList();
+                                        .ToList();
 
                                 double additionalCosts =0;
                                 foreach (var xGrandTotalItem in xGrandTotal)
@@ -974,7 +968,7 @@ namespace SelviRex.ViewModels
                                         .Descendants(xNs + "FinalCalc")
                                         .Descendants(xNs + "FCPaint")
                                         .Descendants(xNs + "PntMat")
-                                        .Select(xml2 => xml2).ToList();
+                                        .ToList();
 
                                 double paintMaterial = 0;
                                 foreach (var xPaintMaterial in xPaintMaterials)
