@@ -1211,9 +1211,9 @@ namespace SelviRex.ViewModels
         private void _writeAutoTaxModelToXml()
         {
             string fileName = "AutoTaxModel.xml";
-            if (App.AutotaxOutputDirectory != null && !String.IsNullOrEmpty(App.AutotaxOutputDirectory))
+            if (!String.IsNullOrEmpty(App.AutotaxOutputDirectory))
             {
-                fileName = App.AutotaxOutputDirectory + "\\" + "AutoTaxModel.xml";
+                fileName = App.AutotaxOutputDirectory + "\\" + fileName;
             }
 
             using (StreamWriter writer = new StreamWriter(fileName))
@@ -1226,11 +1226,11 @@ namespace SelviRex.ViewModels
 
         private void _fillSGNList()
         {
-            string basePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Data\SGNList.xml");
+            string sgnListPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"Data\SGNList.xml");
 
-            AudanetSGNList audanetSGNList = new AudanetSGNList();
+            AudanetSGNList audanetSGNList;
 
-            using (StreamReader reader = new System.IO.StreamReader(basePath))
+            using (StreamReader reader = new System.IO.StreamReader(sgnListPath))
             {
                 System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(AudanetSGNList));
                 audanetSGNList = (AudanetSGNList)serializer.Deserialize(reader);
